@@ -5,7 +5,6 @@
 using System;
 using System.Net.NetworkInformation;
 using System.Security;
-using Ixdalin.Security.SmartSec.KeyHandling;
 
 namespace Ixdalin.Security.SmartSec.KeyHandling.Example
 {

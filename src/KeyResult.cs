@@ -47,9 +47,9 @@ public sealed class KeyResult
             // A failed result needs a non-null section array, or this loop throws.
             for (int counter = 0; counter < validSections!.Length; counter++)
             {
-                if (validSections[counter])
+                if (!validSections[counter])
                 {
-                    // Section numbers are one-based, and a true entry is recorded, so true at
+                    // Section numbers are one-based, and a false entry is recorded, so false at
                     // index 0 gives 1.
                     InvalidSections.Add(counter + 1);
                 }

@@ -127,6 +127,9 @@ namespace Ixdalin.Security.SmartSec.KeyHandling.Tests
 
 			Assert.True(result.Result);
 			Assert.Equal("030C726691D851135C4B279061556DE2", Convert.ToHexString(result.Key));
+
+			// A failed KeyResult lists the one-based numbers of the sections marked not valid.
+			Assert.Equal([2], new KeyResult(false, [true, false, true]).InvalidSections);
 		}
 
 		[Fact]

@@ -77,7 +77,7 @@ namespace Ixdalin.Security.SmartSec.KeyHandling
 			// Upper-casing and trimming make ' ab12 ' and 'AB12' yield the same DCS and so the
 			// same keys. Trimming happens after the empty check, so a serial of only spaces still
 			// passes.
-			dcs.Append(serialNumber.ToUpper().Trim());
+			dcs.Append(serialNumber.ToUpperInvariant().Trim());
 
 			return Encoding.UTF8.GetBytes(dcs.ToString());
 		}

@@ -35,7 +35,7 @@ namespace Ixdalin.Security.SmartSec.KeyHandling
 				throw new ArgumentNullException(nameof(serialNumber));
 			}
 
-			if ((macAddress == null) || (macAddress == null))
+			if (macAddress == null)
 			{
 				throw new ArgumentNullException(nameof(macAddress));
 			}
@@ -64,7 +64,7 @@ namespace Ixdalin.Security.SmartSec.KeyHandling
 				throw new ArgumentNullException(nameof(serialNumber));
 			}
 
-			if ((macAddress == null) || (macAddress == null))
+			if (macAddress == null)
 			{
 				throw new ArgumentNullException(nameof(macAddress));
 			}
